@@ -28,11 +28,15 @@ public class GameManager : MonoBehaviour
         Player = GameObject.FindGameObjectWithTag("Player");
         controler = FindObjectOfType<UIController>();
         BGMusic.SetActive(false);
-        // Subscribed on every Awake and never removed, so a reloaded scene keeps handlers on the
-        // destroyed instance.
+        // Removed again in OnDestroy, so a reloaded scene keeps no handlers on the destroyed instance.
         UIController.StartGame += BeginGame;
         UIController.EndGame += GameOver;
         ObjectSpeed = 3f;
+    }
+    private void OnDestroy()
+    {
+        UIController.StartGame -= BeginGame;
+        UIController.EndGame -= GameOver;
     }
     private void Start()
     {
