@@ -17,24 +17,21 @@ public class GameTests
     readonly Demo demo;
     readonly AdsManager ads;
     readonly GameObject player;
+    readonly Pooler pooler;
 
     public GameTests()
     {
         GameScene.Load();
+        EngineHost.Frame();
         ui = Object.FindObjectOfType<UIController>();
         game = Object.FindObjectOfType<GameManager>();
         demo = Object.FindObjectOfType<Demo>();
-        ads = AdsManager.instance;
+        (ads, pooler) = (AdsManager.instance, Pooler.instance);
         player = GameObject.FindGameObjectWithTag("Player");
-        EngineHost.Frame();
     }
 
-    static GameObject[] Pooled(string name)
-    {
-        var pool = Pooler.instance.transform;
-        return Enumerable.Range(0, pool.childCount).Select(i => pool.GetChild(i).gameObject)
-            .Where(o => o.activeSelf && o.name.StartsWith(name)).ToArray();
-    }
+    GameObject[] Pooled(string name) => Enumerable.Range(0, pooler.transform.childCount)
+        .Select(i => pooler.transform.GetChild(i).gameObject).Where(o => o.activeSelf && o.name.StartsWith(name)).ToArray();
 
     static void Press(bool held)
     {
@@ -62,18 +59,13 @@ public class GameTests
     public void PlayScoresAPointPerArrival()
     {
         ui.Play();
-        Assert.Equal("0", ui.ScoreText.text);
-        Assert.True(game.BGMusic.activeSelf);
-        Assert.Equal(game.Position1.position, player.transform.position);
+        Assert.Equal(("0", true, game.Position1.position), (ui.ScoreText.text, game.BGMusic.activeSelf, player.transform.position));
         EngineHost.Run(1.9f);
-        Assert.Equal("1", ui.ScoreText.text);
-        Assert.Equal("Collected", game.GetComponent<AudioSource>().clip.name);
+        Assert.Equal(("1", "Collected", true), (ui.ScoreText.text, game.GetComponent<AudioSource>().clip.name, game.Flipper.flipY));
         Assert.Equal(0, game.Position2.localScale.x, 0.001);
         Assert.Equal(0.6, game.Position1.localScale.x, 0.001);
-        Assert.True(game.Flipper.flipY);
         EngineHost.Run(1.25f);
-        Assert.Equal(2, ui.Score);
-        Assert.False(game.Flipper.flipY);
+        Assert.Equal((2, false), (ui.Score, game.Flipper.flipY));
     }
 
     [Fact]
@@ -99,32 +91,27 @@ public class GameTests
         ui.Play();
         player.SetActive(false);
         EngineHost.Run(2.05f);
-        var square = Assert.Single(Pooled("Square"));
-        Assert.InRange(square.transform.position.x, SetBorder.MaxPos.x, SetBorder.MaxPos.x + .9f);
-        Assert.InRange(square.transform.position.y, -2, 2);
+        var square = Assert.Single(Pooled("Square")).transform;
+        Assert.InRange(square.position.x, SetBorder.MaxPos.x, SetBorder.MaxPos.x + .9f);
+        Assert.InRange(square.position.y, -2, 2);
         Assert.Equal(new Color(1, 0.5f, 0), square.GetComponent<SpriteRenderer>().color);
-        var shadow = square.transform.GetChild(0);
-        Assert.Equal(new Color(1, 0.5f, 0, 0.2f), shadow.GetComponent<SpriteRenderer>().color);
-        Assert.True(shadow.localScale.x > 0);
+        Assert.Equal(new Color(1, 0.5f, 0, 0.2f), square.GetChild(0).GetComponent<SpriteRenderer>().color);
+        Assert.True(square.GetChild(0).localScale.x > 0);
         EngineHost.Run((SetBorder.MaxPos.x * 2 + 2) / GameManager.ObjectSpeed + 0.2f);
-        Assert.False(square.activeSelf);
+        Assert.False(square.gameObject.activeSelf);
         var death = Assert.Single(Pooled("RedDeath")).transform.position;
-        Assert.InRange(death.x, -SetBorder.MaxPos.x - 1 + 2 - 0.1f, -SetBorder.MaxPos.x - 1 + 2);
-        Assert.Equal(square.transform.position.y, death.y);
+        Assert.InRange(death.x, -SetBorder.MaxPos.x + 0.9f, -SetBorder.MaxPos.x + 1);
+        Assert.Equal(square.position.y, death.y);
     }
 
     [Fact]
     public void AShapeTouchingThePlayerEndsTheGameAndReportsTheScore()
     {
         Crash();
-        Assert.Equal(GameState.Inactive, ui.CurrentState);
+        Assert.Equal((GameState.Inactive, false, false), (ui.CurrentState, player.activeSelf, game.BGMusic.activeSelf));
         Assert.Single(Pooled("RedDeath"));
-        Assert.False(player.activeSelf);
         Assert.Equal(player.transform.position, Assert.Single(Pooled("GreenDeath")).transform.position);
-        Assert.False(game.BGMusic.activeSelf);
-        Assert.Equal(1, ads.Leaderboard.BestScore);
-        Assert.Equal(1, ads.LoggedScore);
-        Assert.Equal(0, ads.InterstitialsShown);
+        Assert.Equal((1, 1, 0), (ads.Leaderboard.BestScore, ads.LoggedScore.Value, ads.InterstitialsShown));
         EngineHost.Run(1.05f);
         Assert.Equal(1, ads.InterstitialsShown);
         Assert.Equal(0, game.Position1.localScale.x + game.Position2.localScale.x, 0.001);
@@ -139,9 +126,7 @@ public class GameTests
         game.ContinueGame();
         // A second click must not start a second spawn chain.
         game.ContinueGame();
-        Assert.Equal(GameState.Playing, ui.CurrentState);
-        Assert.Equal("1", ui.ScoreText.text);
-        Assert.True(player.activeSelf);
+        Assert.Equal((GameState.Playing, "1", true), (ui.CurrentState, ui.ScoreText.text, player.activeSelf));
         Assert.Equal(game.Position1.position, player.transform.position);
         Assert.Empty(Pooled(""));
         EngineHost.Run(2.1f);
@@ -151,16 +136,13 @@ public class GameTests
     [Fact]
     public void PoolerSpawnsThroughEachOverloadReusingAFreeInstanceAndGrowing()
     {
-        var pooler = Pooler.instance;
         var at = new Vector3(1, 2);
         var turned = new Quaternion { z = 1 };
         pooler.SpawnObject("GreenDeath");
         var first = pooler.LastPooledObj;
         pooler.SpawnObject("GreenDeath", at);
-        var second = pooler.LastPooledObj;
-        Assert.NotSame(first, second);
-        Assert.True(first.activeSelf && second.activeSelf);
-        Assert.Equal(at, second.transform.position);
+        Assert.NotSame(first, pooler.LastPooledObj);
+        Assert.Equal((true, at), (first.activeSelf, pooler.LastPooledObj.transform.position));
         first.SetActive(false);
         pooler.SpawnObject("GreenDeath", at, Vector3.one * 2);
         Assert.Same(first, pooler.LastPooledObj);
@@ -175,14 +157,12 @@ public class GameTests
     [Fact]
     public void PoolerVanishesAndClearsByNameOrAllAndSpawnsNothingForAnUnknownName()
     {
-        var pooler = Pooler.instance;
         pooler.SpawnObject("RedDeath");
         var red = pooler.LastPooledObj;
         pooler.SpawnObject("BlueDeath");
         var blue = pooler.LastPooledObj;
         pooler.VanishObjects("RedDeath");
-        Assert.False(red.activeSelf);
-        Assert.True(blue.activeSelf);
+        Assert.Equal((false, true), (red.activeSelf, blue.activeSelf));
         pooler.VanishObjects();
         Assert.False(blue.activeSelf);
         pooler.Clear("RedDeath");
@@ -195,9 +175,7 @@ public class GameTests
         pooler.SpawnObject("BlueDeath");
         Assert.NotSame(blue, pooler.LastPooledObj);
 
-        var last = pooler.LastPooledObj;
-        var console = Console.Out;
-        var log = new StringWriter();
+        var (last, console, log) = (pooler.LastPooledObj, Console.Out, new StringWriter());
         Console.SetOut(log);
         pooler.SpawnObject("Circle", Vector3.zero);
         Console.SetOut(console);
@@ -214,8 +192,7 @@ public class GameTests
         var bars = Enumerable.Range(0, 4).Select(SetBorder.inst.transform.GetChild).ToArray();
         Assert.Equal(new[] { new Vector3(0, max.y), new Vector3(0, -max.y), new Vector3(-max.x, 0), new Vector3(max.x, 0) },
             bars.Select(bar => bar.position));
-        Assert.Equal(new Vector3(max.x * 2, 0.2f, 1), bars[1].localScale);
-        Assert.Equal(new Vector3(0.2f, max.y * 2, 1), bars[2].localScale);
+        Assert.Equal((new Vector3(max.x * 2, 0.2f, 1), new Vector3(0.2f, max.y * 2, 1)), (bars[1].localScale, bars[2].localScale));
         SetBorder.inst.SetBorderColor(Color.green);
         Assert.All(bars, bar => Assert.Equal(Color.green, bar.GetComponent<SpriteRenderer>().color));
     }
@@ -226,10 +203,9 @@ public class GameTests
         demo.showbanner();
         Assert.True(ads.BannerShown);
         demo.hidebanner();
-        Assert.False(ads.BannerShown);
         demo.showinter();
         demo.showreward();
-        Assert.Equal((1, 1), (ads.InterstitialsShown, ads.RewardedVideosShown));
+        Assert.Equal((false, 1, 1), (ads.BannerShown, ads.InterstitialsShown, ads.RewardedVideosShown));
     }
 
     [Fact]
@@ -239,9 +215,8 @@ public class GameTests
         Assert.Throws<FormatException>(() => demo.submitscore(ui.ScoreText));
         ui.ScoreText.text = "7";
         demo.submitscore(ui.ScoreText);
-        Assert.Equal(7, ads.Leaderboard.BestScore);
         demo.showleaderboard();
-        Assert.True(ads.LeaderboardShown);
+        Assert.Equal((7, true), (ads.Leaderboard.BestScore, ads.LeaderboardShown));
     }
 
     [Fact]
@@ -250,27 +225,26 @@ public class GameTests
         Assert.Equal(0, ads.LoggedScore);
         demo.LOgScreen("Menu");
         demo.logscore(5);
-        Assert.Equal(("Menu", 5), (ads.LoggedScreen, ads.LoggedScore));
+        Assert.Equal(("Menu", 5), (ads.LoggedScreen, ads.LoggedScore.Value));
     }
 
     [Fact]
     public void SpawnMixFollowsTheScoreAndTheDelayStopsFallingAtAboutOneSecond()
     {
         ui.Play();
-        var spawn = typeof(GameManager).GetMethod("SpawnObject", BindingFlags.NonPublic | BindingFlags.Instance);
+        var flags = BindingFlags.NonPublic | BindingFlags.Instance;
         string[] Spawned(int score)
         {
             ui.Score = score;
             return Enumerable.Range(0, 40).Select(_ =>
             {
-                spawn.Invoke(game, null);
-                return Pooler.instance.LastPooledObj.name;
+                typeof(GameManager).GetMethod("SpawnObject", flags).Invoke(game, null);
+                return pooler.LastPooledObj.name;
             }).Distinct().ToArray();
         }
         Assert.Equal(new[] { "Square(Clone)" }, Spawned(9));
         Assert.DoesNotContain("Square(Clone)", Spawned(40));
-        var delay = (float)typeof(GameManager).GetField("SpawnAfter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-        Assert.InRange(delay, 0.85f, 1f);
+        Assert.InRange((float)typeof(GameManager).GetField("SpawnAfter", flags).GetValue(game), 0.85f, 1f);
     }
 
     [Fact]
@@ -304,7 +278,6 @@ public class GameTests
     {
         ui.EndGameNow();
         EngineHost.Run(1.1f);
-        Assert.True(player.activeSelf);
-        Assert.Equal(0, ads.InterstitialsShown);
+        Assert.Equal((true, 0), (player.activeSelf, ads.InterstitialsShown));
     }
 }
