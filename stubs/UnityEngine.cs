@@ -152,7 +152,7 @@ namespace UnityEngine
     /// </summary>
     public static class EngineHost
     {
-        public static readonly List<GameObject> Objects = new List<GameObject>();
+        internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static bool loading;
         internal static readonly List<(MonoBehaviour target, string method, float at)> invokes =
             new List<(MonoBehaviour, string, float)>();
