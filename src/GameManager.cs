@@ -193,7 +193,7 @@ public class GameManager : MonoBehaviour
     {
         Vector3 Dir = Vector3.up;
         IsUp = true;
-        float CurLerpTime = 0f;
+        float CurLerpTime = 0f, LastStepTime = Time.time;
         Player.SetActive(true);
 
         Vector3 Origin = Position1.position;
@@ -205,11 +205,12 @@ public class GameManager : MonoBehaviour
         // moves the player twice.
         while (controler.CurrentState != GameState.Inactive)
         {
-            // Steps every 0.01 s at most, scaled by deltaTime, so speed follows elapsed time
-            // rather than frame rate.
+            // Steps every 0.01 s at most, scaled by the time since the last step, so speed follows
+            // elapsed time rather than frame rate.
             yield return new WaitForSeconds(0.01f);
             Player.transform.position = Vector3.Lerp(Origin, Destination, CurLerpTime);
-            CurLerpTime += MoveSpeed * Time.deltaTime;
+            CurLerpTime += MoveSpeed * (Time.time - LastStepTime);
+            LastStepTime = Time.time;
             // Each arrival scores a point, swaps origin and destination, and shows the next target
             // marker while hiding the one reached.
             if(CurLerpTime >= 1f)

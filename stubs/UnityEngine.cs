@@ -147,13 +147,14 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The host's part: loads a scene, then runs frames of 1/60 s: Start and Update, due Invokes,
-    /// coroutines, and 2D contacts between circle colliders.
+    /// The host's part: loads a scene, then runs frames of frameTime (1/60 s unless set): Start and Update,
+    /// due Invokes, coroutines, and 2D contacts between circle colliders.
     /// </summary>
     public static class EngineHost
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static bool loading;
+        public static float frameTime = 1f / 60;
         internal static readonly List<(MonoBehaviour target, string method, float at)> invokes =
             new List<(MonoBehaviour, string, float)>();
         static readonly List<(MonoBehaviour owner, IEnumerator routine, float at)> coroutines =
@@ -188,12 +189,12 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            for (int frame = (int)Math.Round(seconds * 60); frame > 0; frame--) Frame();
+            for (int frame = (int)Math.Round(seconds / frameTime); frame > 0; frame--) Frame();
         }
 
         public static void Frame()
         {
-            Time.deltaTime = 1f / 60;
+            Time.deltaTime = frameTime;
             Time.time += Time.deltaTime;
             var behaviours = Objects.Where(o => o.activeSelf).SelectMany(o => o.components).OfType<MonoBehaviour>().ToArray();
             foreach (var behaviour in behaviours)

@@ -80,7 +80,10 @@ public class GameTests
         Assert.Equal(1.2, player.transform.position.y - y, 0.05);
         Press(false);
         y = player.transform.position.y;
+        // Above 100 frames a second a 0.01 s step spans several frames; the speed stays the same.
+        EngineHost.frameTime = 1f / 200;
         EngineHost.Run(0.5f);
+        EngineHost.frameTime = 1f / 60;
         Assert.Equal(0.8, player.transform.localScale.x, 0.001);
         Assert.Equal(1.6, player.transform.position.y - y, 0.05);
     }
