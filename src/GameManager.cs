@@ -141,8 +141,9 @@ public class GameManager : MonoBehaviour
             // The editor reads the mouse; devices read only the first touch.
             if (Application.isEditor)
             {
-                // Presses that start over UI are ignored so buttons do not also slow the player.
-                if(!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject())
+                // Presses that start over UI are ignored so buttons do not also slow the player;
+                // the release of a press that slowed it is read wherever the pointer is.
+                if(!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject() || MoveSpeed < 0.8f)
                 { 
                     if (Input.GetMouseButtonDown(0))
                     {
@@ -162,7 +163,7 @@ public class GameManager : MonoBehaviour
             else if (Input.touchCount > 0)
             {
                 Touch touch = Input.GetTouch(0);
-                if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(touch.fingerId))
+                if (!UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(touch.fingerId) || MoveSpeed < 0.8f)
                 {
                     if (touch.phase == TouchPhase.Began)
                     {

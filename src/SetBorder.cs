@@ -34,6 +34,11 @@ public class SetBorder : MonoBehaviour {
         UIController.StartGame += Begin;
         UIController.EndGame += Over;
     }
+    void OnDestroy ()
+    {
+        UIController.StartGame -= Begin;
+        UIController.EndGame -= Over;
+    }
     public void Begin ()
     {
 
