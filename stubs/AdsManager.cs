@@ -1,7 +1,6 @@
 // Stand-in for the ads asset's AdsManager: no ad network, Google Play or Firebase SDK and no network.
 // Each call prints one line of what it did and keeps that state where a caller can check it.
 using UnityEngine;
-using UnityEngine.SocialPlatforms.Impl;
 
 public class AdsManager : MonoBehaviour
 {
@@ -62,16 +61,13 @@ public class AdsManager : MonoBehaviour
     }
 }
 
-namespace UnityEngine.SocialPlatforms.Impl
+/// <summary>The leaderboard that the AdsManager stand-in keeps: the best score reported.</summary>
+public class Leaderboard
 {
-    /// <summary>The leaderboard that the AdsManager stand-in keeps: the best score reported.</summary>
-    public class Leaderboard
-    {
-        public int BestScore;
+    public int BestScore;
 
-        public void Report(int score)
-        {
-            if (score > BestScore) BestScore = score;
-        }
+    public void Report(int score)
+    {
+        if (score > BestScore) BestScore = score;
     }
 }
