@@ -33,7 +33,7 @@ public class Demo : MonoBehaviour {
     public void submitscore(Text score)
     {
         // Throws a FormatException if the label text is not a plain integer.
-        AdsManager.instance.ReportScore(int.Parse(score.text.ToString()));
+        AdsManager.instance.ReportScore(int.Parse(score.text));
     }
 
     // This Log Current Screen To Firebase Analytics Screens

@@ -63,7 +63,7 @@ public class GameManager : MonoBehaviour
         Debug.Log("Continuing");
         BGMusic.SetActive(true);
         MoveSpeed = 0.8f;
-        Player.gameObject.SetActive(true);
+        Player.SetActive(true);
         Pooler.instance.VanishObjects();
         Player.transform.position = Position1.position;
         Player.transform.localScale = Vector3.one;
@@ -186,12 +186,10 @@ public class GameManager : MonoBehaviour
         IsUp = !IsUp;
         Player.transform.localScale = Vector3.one;
         LeanTween.scale(Player, Vector3.one * 1.5f, 5f).setOnComplete(controler.EndGameNow);
-        return;
     }
 
     IEnumerator MovePlayer ()
     {
-        Vector3 Dir = Vector3.up;
         IsUp = true;
         float CurLerpTime = 0f, LastStepTime = Time.time;
         Player.SetActive(true);

@@ -68,7 +68,6 @@ namespace UnityEngine
         public bool activeSelf { get; internal set; } = true;
         internal readonly List<Component> components = new List<Component>();
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
 
         public GameObject(string name)
         {
